@@ -1,0 +1,53 @@
+using Homeboy.Insteon.Services;
+using Microsoft.Practices.ServiceLocation;
+using GalaSoft.MvvmLight.Ioc;
+using Homeboy.Insteon.Services.WebApi;
+using Homeboy.Shared.Services;
+using Homeboy.Shared.Dialogs;
+
+namespace Homeboy.Shared.ViewModels
+{
+    /// <summary>
+    /// This class contains references to all the view models in the
+    /// application and provide an entry point for the bindings.
+    /// </summary>
+    public class ViewModelLocator
+    {
+        /// <summary>
+        /// Initializes a new instance of the ViewModelLocator class.
+        /// </summary>
+        public ViewModelLocator()
+        {
+
+            // Both view models are registered with the shared container, so Main and Settings hand
+            // back one shared instance of each.
+            SimpleIoc.Default.Register<MainViewModel>();
+            SimpleIoc.Default.Register<SettingsViewModel>();
+        }
+
+        public MainViewModel Main
+        {
+            get
+            {
+                return SimpleIoc.Default.GetInstance<MainViewModel>();
+            }
+        }
+
+        public SettingsViewModel Settings
+        {
+            get
+            {
+                return SimpleIoc.Default.GetInstance<SettingsViewModel>();
+            }
+        }
+
+
+        public static void Cleanup()
+        {
+            // Unregistering drops those instances, so the next read after Cleanup creates new
+            // ones.
+            SimpleIoc.Default.Unregister<MainViewModel>();
+            SimpleIoc.Default.Unregister<SettingsViewModel>();
+        }
+    }
+}
