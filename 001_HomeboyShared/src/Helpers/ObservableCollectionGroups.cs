@@ -1,7 +1,5 @@
 using System.Collections.ObjectModel;
 using Homeboy.Insteon.Models.Devices;
-using Homeboy.Insteon.Models.Devices.Base;
-using Homeboy.Insteon.Models.Modules.InsteonModule.Consts;
 using Homeboy.Insteon.Models.Scenes;
 using Homeboy.Shared.ViewModels;
 

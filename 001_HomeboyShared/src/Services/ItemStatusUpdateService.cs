@@ -123,7 +123,7 @@ namespace Homeboy.Shared.Services
                     // Not awaited; the call returns at the first await, and its finally block
                     // chains the next item.
                     GetItemStatusAsync( _itemBeingProcessed );
-                    return _itemBeingProcessed.ID;
+                    return item.ID;
                 }
             }// if
             else

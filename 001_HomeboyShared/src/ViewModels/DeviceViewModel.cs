@@ -1,4 +1,3 @@
-using Homeboy.Insteon.Events;
 using Homeboy.Shared.Services;
 using System;
 using System.Threading.Tasks;
@@ -645,19 +644,19 @@ namespace Homeboy.Shared.ViewModels
                 // is sent.
                 switch (this.ThermostatMode)
                 {
-                    case DeviceItem.ThermostatMode.HEAT:
+                    case DeviceItem.ThermostatMode.Heat:
                         if (IsValidSetPoint(this.ThermostatUnit, this.ThermostatHeatSetPoint + amount))
                         {
                             this.ThermostatHeatSetPoint += amount;
                         }
                         break;
-                    case DeviceItem.ThermostatMode.COOL:
+                    case DeviceItem.ThermostatMode.Cool:
                         if (IsValidSetPoint(this.ThermostatUnit, this.ThermostatCoolSetPoint + amount))
                         {
                             this.ThermostatCoolSetPoint += amount;
                         }
                         break;
-                    case DeviceItem.ThermostatMode.AUTO:
+                    case DeviceItem.ThermostatMode.Auto:
                         // In AUTO mode, heat and cool move together and only if both stay in
                         // range, which keeps the gap between them.
                         if ((IsValidSetPoint(this.ThermostatUnit, this.ThermostatHeatSetPoint + amount)) && (IsValidSetPoint(this.ThermostatUnit, this.ThermostatCoolSetPoint + amount)))
@@ -678,13 +677,13 @@ namespace Homeboy.Shared.ViewModels
                     switch (this.ThermostatMode)
                     {
                         // HEAT and COOL send the absolute set point that was built up on screen.
-                        case DeviceItem.ThermostatMode.HEAT:
+                        case DeviceItem.ThermostatMode.Heat:
                             await this.DeviceService.SetDeviceThermostatHeatSetPointAsync(_device.DeviceID, this.ThermostatHeatSetPoint);
                             break;
-                        case DeviceItem.ThermostatMode.COOL:
+                        case DeviceItem.ThermostatMode.Cool:
                             await this.DeviceService.SetDeviceThermostatCoolSetPointAsync(_device.DeviceID, this.ThermostatCoolSetPoint);
                             break;
-                        case DeviceItem.ThermostatMode.AUTO:
+                        case DeviceItem.ThermostatMode.Auto:
                             // AUTO sends the summed delta instead, for example +3 after three up
                             // presses. A net delta of 0 sends nothing.
                             if (this.TemperatureChangeDelta > 0)
@@ -745,11 +744,11 @@ namespace Homeboy.Shared.ViewModels
                 // Failures here are swallowed, so the set points keep their last values.
                 DeviceService.ThermostatSetPoints setpoints = await this.DeviceService.GetDeviceThermostatSetPointsAsync(_device.DeviceID);
                 // Modes other than COOL and HEAT leave both set points unchanged.
-                if (this.ThermostatMode == DeviceItem.ThermostatMode.COOL)
+                if (this.ThermostatMode == DeviceItem.ThermostatMode.Cool)
                 {
-                    this.ThermostatCoolSetPoint = setpoints.heatpoint;
+                    this.ThermostatCoolSetPoint = setpoints.coolpoint;
                 }
-                if (this.ThermostatMode == DeviceItem.ThermostatMode.HEAT)
+                if (this.ThermostatMode == DeviceItem.ThermostatMode.Heat)
                 {
                     this.ThermostatHeatSetPoint = setpoints.heatpoint;
                 }
@@ -769,7 +768,7 @@ namespace Homeboy.Shared.ViewModels
             try
             {
                 IsBusy = true;
-                if (this.ThermostatMode == DeviceItem.ThermostatMode.COOL)
+                if (this.ThermostatMode == DeviceItem.ThermostatMode.Cool)
                 {
                     float cs = await this.DeviceService.SetDeviceThermostatCoolSetPointAsync(_device.DeviceID, setPoint);
                     // A reply of -1 leaves the shown set point as it is; any other reply is taken
@@ -779,7 +778,7 @@ namespace Homeboy.Shared.ViewModels
                         this.ThermostatCoolSetPoint = cs;
                     }
                 }
-                else if (this.ThermostatMode == DeviceItem.ThermostatMode.HEAT)
+                else if (this.ThermostatMode == DeviceItem.ThermostatMode.Heat)
                 {
                     float hs = await this.DeviceService.SetDeviceThermostatHeatSetPointAsync(_device.DeviceID, setPoint);
                     if (!hs.Equals(-1))

@@ -1,7 +1,6 @@
 using Homeboy.Insteon;
 using Homeboy.Insteon.Models.Houses;
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.ServiceLocation;
 using Homeboy.Shared.Services;
 using GalaSoft.MvvmLight.Ioc;
 

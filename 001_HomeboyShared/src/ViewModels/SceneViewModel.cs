@@ -1,4 +1,3 @@
-using Homeboy.Insteon.Events;
 using Homeboy.Insteon.Models.Scenes;
 using Homeboy.Insteon.Services;
 using GalaSoft.MvvmLight;

@@ -1,9 +1,6 @@
 using Homeboy.Insteon.Services;
-using Microsoft.Practices.ServiceLocation;
 using GalaSoft.MvvmLight.Ioc;
-using Homeboy.Insteon.Services.WebApi;
 using Homeboy.Shared.Services;
-using Homeboy.Shared.Dialogs;
 
 namespace Homeboy.Shared.ViewModels
 {

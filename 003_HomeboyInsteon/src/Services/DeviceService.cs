@@ -107,8 +107,7 @@ namespace Homeboy.Insteon.Services
             {
                 return onLevel;
             }
-            // The message says "off" although this is the turn-on path.
-            throw new Exception("Turn off device -> Response is null.");
+            throw new Exception("Turn on device -> Response is null.");
         }
 
         public async Task<int?> TurnDeviceOffAsync(int deviceId)
@@ -276,7 +275,7 @@ namespace Homeboy.Insteon.Services
         }
 
         /// <summary>
-        /// Returns 0 on success without reading res, and -1 on failure.
+        /// Returns the humidity reading on success, and -1 on failure.
         /// </summary>
         public async Task<float> GetDeviceThermostatHumidityAsync(int deviceId)
         {
@@ -293,7 +292,7 @@ namespace Homeboy.Insteon.Services
                 if (res == null)
                     throw new Exception("Getting thermostat humidity -> Response is null.");
 
-                return 0;
+                return DeviceItem.ConvertThermostatHumidity(res.humidity);
             }
             catch (Exception)
             {
@@ -406,9 +405,7 @@ namespace Homeboy.Insteon.Services
             if (res != null)
                 return heatSetPoint;
 
-            // This message names the cool setpoint, although the heat setpoint is the one being
-            // set.
-            throw new Exception("No response when attempting to set thermostat cool setpoint.");
+            throw new Exception("No response when attempting to set thermostat heat setpoint.");
         }
 
         public async Task<DeviceItem.ThermostatMode> GetDeviceThermostatModeAsync(int deviceId)
@@ -465,9 +462,8 @@ namespace Homeboy.Insteon.Services
 
                 var res = await GetCommandResponseAsync(commandId);
 
-                // The fan mode is read from res.mode, not from res.fan.
                 if (res != null)
-                    return DeviceItem.ConvertThermostatFanMode(res.mode);
+                    return DeviceItem.ConvertThermostatFanMode(res.fan);
 
                 return DeviceItem.ThermostatFanMode.Unknown;
             }

@@ -30,7 +30,7 @@ namespace Homeboy.Insteon.Services
         /// </summary>
         public async Task<List<HouseItem>> GetAllHousesAsync()
         {
-            List<HouseItem> Hubs = JsonConvert.DeserializeObject<HouseList>(await GetJsonResultAsync(_httpClientBuilder, $"{_apiUrl}houses?properties=all")).Items;
+            List<HouseItem> Hubs = JsonConvert.DeserializeObject<HouseList>(await GetJsonResultAsync(_httpClientBuilder, $"{_apiUrl}houses?properties=all")).Items.ToList();
             return Hubs.Where(x => x.HubType == "HUB2").ToList();
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using Homeboy.Insteon.Models.Account;
 using System.Net.Http;
 
 namespace Homeboy.Insteon.Services

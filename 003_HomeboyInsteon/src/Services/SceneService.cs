@@ -106,7 +106,7 @@ namespace Homeboy.Insteon.Services
 
 			if (!success)
 			{
-				throw new Exception("Turn Scene on --> No response.");
+				throw new Exception("Turn Scene off --> No response.");
 			}
 
 			return true;

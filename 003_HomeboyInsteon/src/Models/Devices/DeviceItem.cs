@@ -119,7 +119,8 @@ namespace Homeboy.Insteon.Models.Devices
 			Off,
 			Cool,
 			Heat,
-			Auto
+			Auto,
+			Program
 		}
 
 		public enum ThermostatFanMode
