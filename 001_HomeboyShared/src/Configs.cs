@@ -25,7 +25,11 @@ namespace Homeboy.Shared
 		public static class Insteon
 		{
 			public const string ClientId = "YOUR_CLIENT_ID";
-			public const string ApiUrl = "https://connect.insteon.com/api/v2/";
+			/// <summary>
+			/// Read from the INSTEON_API_URL environment variable, falling back to the cloud
+			/// address.
+			/// </summary>
+			public static readonly string ApiUrl = System.Environment.GetEnvironmentVariable("INSTEON_API_URL") ?? "https://connect.insteon.com/api/v2/";
 			public const string PasswordResetUrl = "https://connect.insteon.com/Account/ResetPassword.aspx";
 
 			/// <summary>
