@@ -86,7 +86,7 @@ namespace Homeboy.Droid
             tracker.Send(builder.Build());
         }
 
-        public void SendException(string description, bool isFatal)
+        public void SendException(string description, bool isFatal = false)
         {
             if (App.IsDebugMode)
             {

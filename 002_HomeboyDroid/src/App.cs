@@ -88,7 +88,7 @@ namespace Homeboy.Droid
         public static AuthResponse AuthResponse { get; set; }
         public static HttpClientBuilder CreateHttpClient()
         {
-            var client = new HttpClientBuilder("YOUR_CLIENT_ID", "https://connect.insteon.com/api/v2/", AuthResponse);
+            var client = new HttpClientBuilder(Configs.Insteon.ClientId, Configs.Insteon.ApiUrl, AuthResponse);
             client.BuildAuthenticatedClient();
             return client;
         }

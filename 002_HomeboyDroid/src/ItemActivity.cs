@@ -3,15 +3,12 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.App;
 using Android.Support.Design.Widget;
-using Android.Support.V4.Widget;
 using Homeboy.Shared.Services;
 using GalaSoft.MvvmLight.Helpers;
-using JavaSystem = Java.Lang.JavaSystem;
 
 namespace Homeboy.Droid
 {

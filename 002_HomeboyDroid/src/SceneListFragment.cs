@@ -1,12 +1,10 @@
 using Android.App;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using GalaSoft.MvvmLight.Messaging;
 using Android.Support.V7.Widget;
 using Android.Util;
-using Android.Views.Animations;
 using Homeboy.Droid.Helpers;
 using Homeboy.Insteon.Services;
 using Homeboy.Shared;

@@ -8,7 +8,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
-using Android.Runtime;
 using Android.Text;
 using Android.Text.Method;
 using Android.Views;
@@ -128,7 +127,7 @@ namespace Homeboy.Droid
                 ShowKeyboard(false);
                 ShowProgress(true);
 
-                var authService = new AuthService("YOUR_CLIENT_ID", "https://connect.insteon.com/api/v2/");
+                var authService = new AuthService(Configs.Insteon.ClientId, Configs.Insteon.ApiUrl);
                 var response    = await authService.AuthWithPasswordAsync(username, password); //throws HTTPRequestException, SignInException
                 var token       = response.AccessToken;
 
@@ -192,9 +191,9 @@ namespace Homeboy.Droid
                 ShowProgress(true);
                 ResetFormState();
 
-                var authService = new AuthService("YOUR_CLIENT_ID", "https://connect.insteon.com/api/v2/");
+                var authService = new AuthService(Configs.Insteon.ClientId, Configs.Insteon.ApiUrl);
                 var response    = await authService.AuthWithRefreshTokenAsync(App.RefreshToken);
-                var token       = response.AccessToken;
+                var token       = response?.AccessToken;
 
                 // Assume an exception gets thrown if something goes wrong
                 if (token == null)
@@ -242,7 +241,7 @@ namespace Homeboy.Droid
                 var _dataService = SimpleIoc.Default.GetInstance<IDataService>();
 
                 // retrieves houses
-                await _dataService.InitializeData(App.CreateHttpClient(), "YOUR_CLIENT_ID", "https://connect.insteon.com/api/v2/"); // throws HttpRequestException, NoHouseFoundException
+                await _dataService.InitializeData(App.CreateHttpClient(), Configs.Insteon.ClientId, Configs.Insteon.ApiUrl); // throws HttpRequestException, NoHouseFoundException
 
                 // A successful sign-in without a compatible house is handled as an error, so the
                 // main screen never opens without one.

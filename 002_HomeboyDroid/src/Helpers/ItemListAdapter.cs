@@ -7,7 +7,6 @@ using Homeboy.Shared.Helpers;
 using Homeboy.Shared.ViewModels;
 using System;
 using System.ComponentModel;
-using static Android.Widget.AbsListView;
 
 namespace Homeboy.Droid.Helpers
 {

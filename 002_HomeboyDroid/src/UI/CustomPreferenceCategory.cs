@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Preferences;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
