@@ -39,7 +39,7 @@ namespace Homeboy.Tests
             Assert.Equal(new[] { "Maple Street" }, houses.Select(h => h.HouseName));
 
             var rooms = new RoomService(builder);
-            Assert.Equal(new[] { "Basement", "Cottage", "Favorites", "Favorites", "Kitchen", "Living Room" },
+            Assert.Equal(new[] { "Basement", "Cottage", "Favorites", "Favorites", "Garage", "Kitchen", "Living Room" },
                 (await rooms.GetAllRoomsAsync()).Select(r => r.RoomName));
             Assert.Equal(new[] { "Cottage", "Favorites" }, (await rooms.GetAllRoomsAsync(1002)).Select(r => r.RoomName));
 

@@ -37,7 +37,7 @@ namespace Homeboy.Tests
             Assert.Equal("Maple Street", new SettingsViewModel(data).HouseName);
 
             var main = new MainViewModel(data);
-            Assert.Equal(new[] { "Basement", "Kitchen", "Living Room" }, main.RoomList.Select(r => r.Name));
+            Assert.Equal(new[] { "Basement", "Garage", "Kitchen", "Living Room" }, main.RoomList.Select(r => r.Name));
             Assert.Equal(new[] { "Evening" }, main.FavoriteList.SceneItems.Select(s => s.Name));
             main.SelectedRoomID = "102";
             Assert.Equal("Living Room", main.SelectedRoomName);
