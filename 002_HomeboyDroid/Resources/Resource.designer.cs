@@ -9,8 +9,8 @@ namespace Homeboy.Droid
 	{
 		public partial class Attribute
 		{
-			public const int alwaysShowMarker = 0x7f010000;
-			public const int markerEnabled = 0x7f010001;
+			public const int alwaysShowMarker = 0x7f010001;
+			public const int markerEnabled = 0x7f010000;
 		}
 
 		public partial class Drawable
@@ -73,119 +73,119 @@ namespace Homeboy.Droid
 		public partial class String
 		{
 			public const int app_name = 0x7f070000;
-			public const int create_account = 0x7f070001;
-			public const int email_hint = 0x7f070002;
-			public const int empty_list = 0x7f070003;
-			public const int fan_high = 0x7f070004;
-			public const int fan_low = 0x7f070005;
-			public const int fan_medium = 0x7f070006;
-			public const int fan_off = 0x7f070007;
-			public const int invalid_email_missing_error = 0x7f070008;
-			public const int invalid_password_error = 0x7f070009;
-			public const int invalid_password_missing_error = 0x7f07000a;
-			public const int login_email_error = 0x7f07000b;
-			public const int login_password_error = 0x7f07000c;
-			public const int menu_refresh = 0x7f07000d;
-			public const int menu_settings = 0x7f07000e;
-			public const int menu_sign_out = 0x7f07000f;
-			public const int menu_update_status = 0x7f070010;
-			public const int password_hint = 0x7f070011;
-			public const int preferences_about = 0x7f070012;
-			public const int preferences_account = 0x7f070013;
-			public const int preferences_connected_home = 0x7f070014;
-			public const int preferences_connected_home_tag = 0x7f070015;
-			public const int preferences_homeboy_web = 0x7f070016;
-			public const int preferences_homeboy_web_tag = 0x7f070017;
-			public const int preferences_login = 0x7f070018;
-			public const int preferences_login_tag = 0x7f070019;
-			public const int preferences_privacy = 0x7f07001a;
-			public const int preferences_privacy_tag = 0x7f07001b;
-			public const int preferences_refresh_token_tag = 0x7f07001c;
+			public const int create_account = 0x7f07000a;
+			public const int email_hint = 0x7f070001;
+			public const int empty_list = 0x7f07000b;
+			public const int fan_high = 0x7f070011;
+			public const int fan_low = 0x7f07000f;
+			public const int fan_medium = 0x7f070010;
+			public const int fan_off = 0x7f07000e;
+			public const int invalid_email_missing_error = 0x7f070005;
+			public const int invalid_password_error = 0x7f070007;
+			public const int invalid_password_missing_error = 0x7f070006;
+			public const int login_email_error = 0x7f070003;
+			public const int login_password_error = 0x7f070004;
+			public const int menu_refresh = 0x7f070019;
+			public const int menu_settings = 0x7f07001a;
+			public const int menu_sign_out = 0x7f07001b;
+			public const int menu_update_status = 0x7f07001c;
+			public const int password_hint = 0x7f070002;
+			public const int preferences_about = 0x7f070027;
+			public const int preferences_account = 0x7f070026;
+			public const int preferences_connected_home = 0x7f070028;
+			public const int preferences_connected_home_tag = 0x7f070021;
+			public const int preferences_homeboy_web = 0x7f07002b;
+			public const int preferences_homeboy_web_tag = 0x7f070023;
+			public const int preferences_login = 0x7f070029;
+			public const int preferences_login_tag = 0x7f07001e;
+			public const int preferences_privacy = 0x7f07002c;
+			public const int preferences_privacy_tag = 0x7f070024;
+			public const int preferences_refresh_token_tag = 0x7f070020;
 			public const int preferences_remember_tag = 0x7f07001d;
-			public const int preferences_support = 0x7f07001e;
-			public const int preferences_support_tag = 0x7f07001f;
-			public const int preferences_user_email_tag = 0x7f070020;
-			public const int preferences_version = 0x7f070021;
+			public const int preferences_support = 0x7f07002d;
+			public const int preferences_support_tag = 0x7f070025;
+			public const int preferences_user_email_tag = 0x7f07001f;
+			public const int preferences_version = 0x7f07002a;
 			public const int preferences_version_tag = 0x7f070022;
-			public const int remember_me = 0x7f070023;
-			public const int sign_in = 0x7f070024;
-			public const int thermo_fanmode_auto = 0x7f070025;
-			public const int thermo_fanmode_cycle = 0x7f070026;
-			public const int thermo_fanmode_on = 0x7f070027;
-			public const int thermo_mode_auto = 0x7f070028;
-			public const int thermo_mode_cool = 0x7f070029;
-			public const int thermo_mode_heat = 0x7f07002a;
-			public const int thermo_mode_off = 0x7f07002b;
-			public const int turn_off = 0x7f07002c;
-			public const int turn_on = 0x7f07002d;
+			public const int remember_me = 0x7f070008;
+			public const int sign_in = 0x7f070009;
+			public const int thermo_fanmode_auto = 0x7f070016;
+			public const int thermo_fanmode_cycle = 0x7f070017;
+			public const int thermo_fanmode_on = 0x7f070018;
+			public const int thermo_mode_auto = 0x7f070015;
+			public const int thermo_mode_cool = 0x7f070013;
+			public const int thermo_mode_heat = 0x7f070014;
+			public const int thermo_mode_off = 0x7f070012;
+			public const int turn_off = 0x7f07000d;
+			public const int turn_on = 0x7f07000c;
 		}
 
 		public partial class Id
 		{
-			public const int CreateAccountTextView = 0x7f080000;
-			public const int EmailErrorTextView = 0x7f080001;
-			public const int EmailField = 0x7f080002;
-			public const int EmptyText = 0x7f080003;
-			public const int FavoriteRecyclerView = 0x7f080004;
-			public const int GridRecyclerView = 0x7f080005;
-			public const int GroupSelectionSpinner = 0x7f080006;
-			public const int ItemRequestProgressBarLayout = 0x7f080007;
-			public const int LoginButton = 0x7f080008;
-			public const int MainCoordinatorLayout = 0x7f080009;
-			public const int NoDeviceListTextView = 0x7f08000a;
-			public const int PasswordErrorTextView = 0x7f08000b;
-			public const int PasswordField = 0x7f08000c;
-			public const int RefreshDeviceStatus = 0x7f08000d;
-			public const int RememberMeCheckBox = 0x7f08000e;
-			public const int Settings = 0x7f08000f;
-			public const int SettingsFrameLayout = 0x7f080010;
-			public const int SignOut = 0x7f080011;
-			public const int Slider = 0x7f080012;
-			public const int StatusText = 0x7f080013;
-			public const int ToolBar = 0x7f080014;
-			public const int TurnOffButton = 0x7f080015;
-			public const int TurnOnButton = 0x7f080016;
-			public const int action_UpdateStatus = 0x7f080017;
-			public const int button_TurnOff = 0x7f080018;
-			public const int button_TurnOn = 0x7f080019;
-			public const int container = 0x7f08001a;
-			public const int divider = 0x7f08001b;
-			public const int imageView_Image = 0x7f08001c;
-			public const int itemBusy = 0x7f08001d;
-			public const int itemImage = 0x7f08001e;
-			public const int itemText1 = 0x7f08001f;
-			public const int itemText2 = 0x7f080020;
-			public const int listHeaderText1 = 0x7f080021;
-			public const int progressBar = 0x7f080022;
-			public const int progressBarBack = 0x7f080023;
-			public const int progressBar_IsBusy = 0x7f080024;
-			public const int tabs = 0x7f080025;
-			public const int thermoBtnDecrease = 0x7f080026;
-			public const int thermoBtnIncrease = 0x7f080027;
-			public const int thermoFanModeAuto = 0x7f080028;
-			public const int thermoFanModeOn = 0x7f080029;
-			public const int thermoModeAuto = 0x7f08002a;
-			public const int thermoModeCool = 0x7f08002b;
-			public const int thermoModeHeat = 0x7f08002c;
-			public const int thermoModeOff = 0x7f08002d;
-			public const int thermoSetPointDivider = 0x7f08002e;
-			public const int thermoTempControlContainer = 0x7f08002f;
-			public const int toggleButton_FanButtonHigh = 0x7f080030;
-			public const int toggleButton_FanButtonLow = 0x7f080031;
-			public const int toggleButton_FanButtonMedium = 0x7f080032;
-			public const int toggleButton_FanButtonOff = 0x7f080033;
-			public const int toggleGroup_FanButtons = 0x7f080034;
-			public const int toolbar = 0x7f080035;
-			public const int toolbarView = 0x7f080036;
-			public const int txtThermoCoolSetPoint = 0x7f080037;
-			public const int txtThermoHeatSetPoint = 0x7f080038;
-			public const int viewpager = 0x7f080039;
+			public const int CreateAccountTextView = 0x7f090032;
+			public const int EmailErrorTextView = 0x7f09002d;
+			public const int EmailField = 0x7f09002c;
+			public const int EmptyText = 0x7f090014;
+			public const int FavoriteRecyclerView = 0x7f090013;
+			public const int GridRecyclerView = 0x7f090034;
+			public const int GroupSelectionSpinner = 0x7f090023;
+			public const int ItemRequestProgressBarLayout = 0x7f090025;
+			public const int LoginButton = 0x7f090031;
+			public const int MainCoordinatorLayout = 0x7f090021;
+			public const int NoDeviceListTextView = 0x7f090035;
+			public const int PasswordErrorTextView = 0x7f09002f;
+			public const int PasswordField = 0x7f09002e;
+			public const int RefreshDeviceStatus = 0x7f090037;
+			public const int RememberMeCheckBox = 0x7f090030;
+			public const int Settings = 0x7f090038;
+			public const int SettingsFrameLayout = 0x7f09002a;
+			public const int SignOut = 0x7f090039;
+			public const int Slider = 0x7f090015;
+			public const int StatusText = 0x7f090004;
+			public const int ToolBar = 0x7f090001;
+			public const int TurnOffButton = 0x7f090006;
+			public const int TurnOnButton = 0x7f090005;
+			public const int action_UpdateStatus = 0x7f090036;
+			public const int button_TurnOff = 0x7f090028;
+			public const int button_TurnOn = 0x7f090027;
+			public const int container = 0x7f090000;
+			public const int divider = 0x7f09001b;
+			public const int imageView_Image = 0x7f090003;
+			public const int itemBusy = 0x7f090020;
+			public const int itemImage = 0x7f09001d;
+			public const int itemText1 = 0x7f09001e;
+			public const int itemText2 = 0x7f09001f;
+			public const int listHeaderText1 = 0x7f09001c;
+			public const int progressBar = 0x7f090033;
+			public const int progressBarBack = 0x7f09002b;
+			public const int progressBar_IsBusy = 0x7f090002;
+			public const int tabs = 0x7f090024;
+			public const int thermoBtnDecrease = 0x7f09000e;
+			public const int thermoBtnIncrease = 0x7f090012;
+			public const int thermoFanModeAuto = 0x7f09000b;
+			public const int thermoFanModeOn = 0x7f09000c;
+			public const int thermoModeAuto = 0x7f09000a;
+			public const int thermoModeCool = 0x7f090008;
+			public const int thermoModeHeat = 0x7f090009;
+			public const int thermoModeOff = 0x7f090007;
+			public const int thermoSetPointDivider = 0x7f090010;
+			public const int thermoTempControlContainer = 0x7f09000d;
+			public const int toggleButton_FanButtonHigh = 0x7f09001a;
+			public const int toggleButton_FanButtonLow = 0x7f090018;
+			public const int toggleButton_FanButtonMedium = 0x7f090019;
+			public const int toggleButton_FanButtonOff = 0x7f090017;
+			public const int toggleGroup_FanButtons = 0x7f090016;
+			public const int toolbar = 0x7f090001;
+			public const int toolbarView = 0x7f090029;
+			public const int txtThermoCoolSetPoint = 0x7f090011;
+			public const int txtThermoHeatSetPoint = 0x7f09000f;
+			public const int viewpager = 0x7f090026;
 		}
 
 		public partial class Menu
 		{
-			public const int device = 0x7f090000;
-			public const int main_menu = 0x7f090001;
+			public const int device = 0x7f080000;
+			public const int main_menu = 0x7f080001;
 		}
 
 		public partial class Styleable
@@ -193,8 +193,8 @@ namespace Homeboy.Droid
 			public static int[] CustomSeekBar = new int[] {
 					0x7f010000,
 					0x7f010001};
-			public const int CustomSeekBar_alwaysShowMarker = 0;
-			public const int CustomSeekBar_markerEnabled = 1;
+			public const int CustomSeekBar_alwaysShowMarker = 1;
+			public const int CustomSeekBar_markerEnabled = 0;
 		}
 	}
 }

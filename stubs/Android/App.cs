@@ -124,9 +124,6 @@ namespace Android.Content
 
         public Intent(Context packageContext, Type type) { Component = type; }
 
-        public Intent(string action) { Action = action; }
-
-        public string Action { get; }
         public Net.Uri Data { get; private set; }
         internal Type Component { get; }
 
@@ -176,7 +173,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     public class PackageInfo : Java.Lang.Object
     {
@@ -226,7 +223,7 @@ namespace Android.Provider
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -254,7 +251,7 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public string Title { get; set; }
-        public bool IsFinishing { get; internal set; }
+        internal bool IsFinishing;
         public View CurrentFocus { get; internal set; }
         public Context BaseContext => Host.AppContext;
         public MenuInflater MenuInflater => new MenuInflater();
@@ -272,7 +269,7 @@ namespace Android.App
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
-        public virtual void OnBackPressed() => Finish();
+        internal void OnBackPressed() => Finish();
 
         public void SetContentView(int layoutResID) => ContentView = LayoutInflater.From(this).Inflate(layoutResID, null, false);
 

@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace GalaSoft.MvvmLight.Helpers
 {
-    public enum BindingMode { Default, OneWay, TwoWay, OneTime, OneWayToSource }
+    public enum BindingMode { Default, OneWayToSource }
 
     public abstract class Binding
     {
@@ -128,9 +128,10 @@ namespace GalaSoft.MvvmLight.Threading
 {
     public static class DispatcherHelper
     {
-        public static SynchronizationContext UIDispatcher { get; private set; }
+        static SynchronizationContext uiDispatcher;
 
-        public static void Initialize() => UIDispatcher = SynchronizationContext.Current;
+        /// <summary>Takes the UI thread's context, as the app calls it from the UI thread.</summary>
+        public static void Initialize() => uiDispatcher = SynchronizationContext.Current;
     }
 }
 

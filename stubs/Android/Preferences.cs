@@ -33,8 +33,8 @@ namespace Android.Preferences
             Summary = Host.Text(XmlAttributes.Get(attrs, "summary"));
         }
 
-        public string Key { get; }
-        public string Title { get; }
+        internal string Key { get; }
+        internal string Title { get; }
         public string Summary { get; set; }
         public Intent Intent { get; internal set; }
 
@@ -72,7 +72,7 @@ namespace Android.Preferences
             defaultValue = XmlAttributes.Get(attrs, "defaultValue") == "true";
         }
 
-        public bool Checked => new SharedPreferences().GetBoolean(Key, defaultValue);
+        internal bool Checked => new SharedPreferences().GetBoolean(Key, defaultValue);
 
         internal override View CreateRow(Context context)
         {
@@ -100,7 +100,7 @@ namespace Android.Preferences
             var preference = (Preference)System.Activator.CreateInstance(type, Activity, new XmlAttributes(element));
             foreach (var child in element.Elements())
             {
-                if (child.Name.LocalName == "intent") preference.Intent = new Intent(XmlAttributes.Get(new XmlAttributes(child), "action"));
+                if (child.Name.LocalName == "intent") preference.Intent = new Intent();
                 else preference.Children.Add(Create(child));
             }
             return preference;

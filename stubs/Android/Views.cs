@@ -17,20 +17,19 @@ using StandIn;
 
 namespace Android.Graphics
 {
+    /// <summary>A colour by its name, which the phone prints.</summary>
     public struct Color
     {
-        public readonly int Argb;
         internal readonly string Name;
 
-        Color(int argb, string name) { Argb = argb; Name = name; }
+        Color(string name) { Name = name; }
 
-        public static Color Red => new Color(unchecked((int)0xffff0000), "red");
-        public static Color Gray => new Color(unchecked((int)0xff888888), "gray");
-        public static Color DarkGray => new Color(unchecked((int)0xff444444), "dark gray");
-        public static Color White => new Color(unchecked((int)0xffffffff), "white");
+        public static Color Red => new Color("red");
+        public static Color Gray => new Color("gray");
+        public static Color DarkGray => new Color("dark gray");
+        public static Color White => new Color("white");
 
-        public static Color ParseColor(string colorString) =>
-            new Color(unchecked((int)(0xff000000 | Convert.ToUInt32(colorString.TrimStart('#'), 16))), colorString);
+        public static Color ParseColor(string colorString) => new Color(colorString);
     }
 
     public static class PorterDuff
@@ -54,9 +53,9 @@ namespace Android.Graphics
 
     public class Paint : Java.Lang.Object
     {
-        public enum Style { Fill, Stroke, FillAndStroke }
+        public enum Style { Fill }
 
-        public enum Align { Left, Center, Right }
+        public enum Align { Center }
 
         public Color Color { get; set; }
         public bool AntiAlias { get; set; }
@@ -111,7 +110,7 @@ namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1, Cancel = 3 }
 
     public class MotionEvent : Java.Lang.Object
     {
@@ -280,9 +279,9 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-    public enum ShowFlags { Implicit = 1, Forced = 2 }
+    public enum ShowFlags { Forced = 2 }
 
-    public enum HideSoftInputFlags { ImplicitOnly = 1, NotAlways = 2 }
+    public enum HideSoftInputFlags { NotAlways = 2 }
 
     public class InputMethodManager : Java.Lang.Object
     {
@@ -419,7 +418,7 @@ namespace Android.Widget
             progress = int.Parse(XmlAttributes.Get(attrs, "progress") ?? "0");
         }
 
-        public int Max { get; set; }
+        internal int Max { get; }
 
         public int Progress
         {
@@ -509,7 +508,7 @@ namespace Android.Widget
 
         public IOnItemSelectedListener OnItemSelectedListener { get; set; }
 
-        public int SelectedItemPosition { get; private set; } = -1;
+        internal int SelectedItemPosition { get; private set; } = -1;
 
         /// <summary>Setting an adapter with items selects the first one, as the phone's layout pass does.</summary>
         public ISpinnerAdapter Adapter
@@ -522,7 +521,7 @@ namespace Android.Widget
             }
         }
 
-        public void SetSelection(int position)
+        internal void SetSelection(int position)
         {
             SelectedItemPosition = position;
             OnItemSelectedListener?.OnItemSelected(this, adapter.GetView(position, null, this), position, position);
