@@ -20,11 +20,7 @@ namespace Phone
 
         public Handset(string dataDir)
         {
-            OnUiThread(() =>
-            {
-                Host.Start(Assembly.Load("Homeboy.Droid"), dataDir);
-                Host.Ui.Run(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(30));
-            });
+            OnUiThread(() => Host.Start(Assembly.Load("Homeboy.Droid"), dataDir));
         }
 
         /// <summary>Carries out one command, lets the UI thread run until it is idle, and prints the screen.</summary>
