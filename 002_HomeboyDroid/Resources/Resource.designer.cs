@@ -122,27 +122,27 @@ namespace Homeboy.Droid
 
 		public partial class Id
 		{
-			public const int CreateAccountTextView = 0x7f090032;
-			public const int EmailErrorTextView = 0x7f09002d;
-			public const int EmailField = 0x7f09002c;
+			public const int CreateAccountTextView = 0x7f090031;
+			public const int EmailErrorTextView = 0x7f09002c;
+			public const int EmailField = 0x7f09002b;
 			public const int EmptyText = 0x7f090014;
 			public const int FavoriteRecyclerView = 0x7f090013;
 			public const int GridRecyclerView = 0x7f090034;
 			public const int GroupSelectionSpinner = 0x7f090023;
 			public const int ItemRequestProgressBarLayout = 0x7f090025;
-			public const int LoginButton = 0x7f090031;
+			public const int LoginButton = 0x7f090030;
 			public const int MainCoordinatorLayout = 0x7f090021;
 			public const int NoDeviceListTextView = 0x7f090035;
-			public const int PasswordErrorTextView = 0x7f09002f;
-			public const int PasswordField = 0x7f09002e;
+			public const int PasswordErrorTextView = 0x7f09002e;
+			public const int PasswordField = 0x7f09002d;
 			public const int RefreshDeviceStatus = 0x7f090037;
-			public const int RememberMeCheckBox = 0x7f090030;
+			public const int RememberMeCheckBox = 0x7f09002f;
 			public const int Settings = 0x7f090038;
 			public const int SettingsFrameLayout = 0x7f09002a;
 			public const int SignOut = 0x7f090039;
 			public const int Slider = 0x7f090015;
 			public const int StatusText = 0x7f090004;
-			public const int ToolBar = 0x7f090001;
+			public const int ToolBar = 0x7f090022;
 			public const int TurnOffButton = 0x7f090006;
 			public const int TurnOnButton = 0x7f090005;
 			public const int action_UpdateStatus = 0x7f090036;
@@ -157,7 +157,7 @@ namespace Homeboy.Droid
 			public const int itemText2 = 0x7f09001f;
 			public const int listHeaderText1 = 0x7f09001c;
 			public const int progressBar = 0x7f090033;
-			public const int progressBarBack = 0x7f09002b;
+			public const int progressBarBack = 0x7f090032;
 			public const int progressBar_IsBusy = 0x7f090002;
 			public const int tabs = 0x7f090024;
 			public const int thermoBtnDecrease = 0x7f09000e;

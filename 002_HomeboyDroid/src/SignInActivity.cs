@@ -129,7 +129,7 @@ namespace Homeboy.Droid
 
                 var authService = new AuthService(Configs.Insteon.ClientId, Configs.Insteon.ApiUrl);
                 var response    = await authService.AuthWithPasswordAsync(username, password); //throws HTTPRequestException, SignInException
-                var token       = response.AccessToken;
+                var token       = response?.AccessToken;
 
                 // Assume an exception gets thrown if something goes wrong
                 if (token == null)
@@ -360,9 +360,8 @@ namespace Homeboy.Droid
             var progressBarBack = FindViewById<View>(Resource.Id.progressBarBack);
             var progress        = FindViewById<ProgressBar>(Resource.Id.progressBar);
 
-            // The two views are always set to opposite states: the backdrop is hidden while the
-            // spinner shows, and shown again when it hides.
-            progressBarBack.Visibility = isShowing ? ViewStates.Gone    : ViewStates.Visible;
+            // The backdrop shows behind the spinner and covers the form while a request runs.
+            progressBarBack.Visibility = isShowing ? ViewStates.Visible : ViewStates.Gone;
             progress.Visibility        = isShowing ? ViewStates.Visible : ViewStates.Gone;
         }
 

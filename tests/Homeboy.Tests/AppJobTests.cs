@@ -38,6 +38,30 @@ namespace Homeboy.Tests
             return phone;
         }
 
+        /// <summary>Stops the cloud and holds each connection to its port unanswered until disposed.</summary>
+        sealed class SilentCloud : IDisposable
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, new Uri(TestCloud.ApiUrl).Port);
+            readonly List<Socket> held = new List<Socket>();
+
+            public SilentCloud()
+            {
+                TestCloud.Stop();
+                listener.Start();
+                _ = Task.Run(async () =>
+                {
+                    try { while (true) held.Add(await listener.AcceptSocketAsync()); }
+                    catch (Exception) { }
+                });
+            }
+
+            public void Dispose()
+            {
+                listener.Stop();
+                foreach (var socket in held.ToArray()) socket.Close();
+            }
+        }
+
         [Fact]
         public void LaunchSignedOutOpensSignInAndAPasswordOpensTheMainScreen()
         {
@@ -55,6 +79,7 @@ namespace Homeboy.Tests
             var phone = Launch();
             Do(phone, "tap LoginButton");
             Assert.Contains("EditText #EmailField (field red)", screen);
+            Assert.DoesNotContain("#progressBarBack", screen);
             Assert.Contains("#EmailErrorTextView \"Please enter your email address.\" (red)", screen);
 
             Do(phone, "type EmailField ann@example.com", "tap LoginButton");
@@ -75,6 +100,15 @@ namespace Homeboy.Tests
             Do(phone, "ok", "tap LoginButton");
             Assert.Contains("dialog: No Connection:", screen);
             Assert.StartsWith("== SignInActivity", screen);
+
+            using (new SilentCloud())
+            {
+                Do(phone, "ok", "tap LoginButton");
+                Assert.Contains("    View #progressBarBack\n    ProgressBar #progressBar", screen);
+            }
+            Do(phone, "wait 1");
+            Assert.Contains("dialog: No Connection:", screen);
+            Assert.DoesNotContain("#progressBar", screen);
         }
 
         [Fact]
@@ -144,23 +178,13 @@ namespace Homeboy.Tests
             Do(phone, "tab 3", "pick 3");
             Assert.Contains("Spinner #GroupSelectionSpinner: Living Room", screen);
 
-            TestCloud.Stop();
-            var silent = new TcpListener(IPAddress.Loopback, new Uri(TestCloud.ApiUrl).Port);
-            silent.Start();
-            var held = new List<Socket>();
-            _ = Task.Run(async () =>
+            using (new SilentCloud())
             {
-                try { while (true) held.Add(await silent.AcceptSocketAsync()); }
-                catch (Exception) { }
-            });
-
-            Do(phone, "menu RefreshDeviceStatus");
-            Assert.Contains("ProgressBar #ItemRequestProgressBarLayout", screen);
-            Assert.Contains("TextView #itemText1 \"Living Room Fan\"\n            ProgressBar #itemBusy", screen);
-            Assert.Contains("TextView #itemText1 \"Porch Light\"\n            TextView #itemText2", screen);
-
-            silent.Stop();
-            foreach (var socket in held.ToArray()) socket.Close();
+                Do(phone, "menu RefreshDeviceStatus");
+                Assert.Contains("ProgressBar #ItemRequestProgressBarLayout", screen);
+                Assert.Contains("TextView #itemText1 \"Living Room Fan\"\n            ProgressBar #itemBusy", screen);
+                Assert.Contains("TextView #itemText1 \"Porch Light\"\n            TextView #itemText2", screen);
+            }
             Do(phone, "wait 2");
             Assert.DoesNotContain("ProgressBar", screen);
         }

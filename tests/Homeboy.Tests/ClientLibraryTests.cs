@@ -26,8 +26,8 @@ namespace Homeboy.Tests
             Assert.NotEqual(signedIn.AccessToken, refreshed.AccessToken);
             Assert.Null(await auth.AuthWithRefreshTokenAsync(signedIn.RefreshToken));
 
-            Assert.Null((await auth.AuthWithPasswordAsync("ann@example.com", "wrong")).AccessToken);
-            Assert.Null((await new AuthService("OTHER_CLIENT", api).AuthWithPasswordAsync("ann@example.com", "homeboy1")).AccessToken);
+            Assert.Null(await auth.AuthWithPasswordAsync("ann@example.com", "wrong"));
+            Assert.Null(await new AuthService("OTHER_CLIENT", api).AuthWithPasswordAsync("ann@example.com", "homeboy1"));
         }
 
         [Fact]
@@ -135,6 +135,7 @@ namespace Homeboy.Tests
 
             var stranger = new HttpClientBuilder(Configs.Insteon.ClientId, api, new AuthResponse("forged", "none", "Bearer", 0));
             await Assert.ThrowsAsync<NotAuthenticatedException>(() => new HouseService(stranger).GetAllHousesAsync());
+            await Assert.ThrowsAsync<Exception>(() => new SceneService(stranger).TurnSceneOnAsync(201));
             await Assert.ThrowsAsync<NotAuthenticatedException>(() => new CommandService(stranger, Configs.Insteon.ClientId, api).SendCommandRequestAsync(11, "{\"command\":\"get_status\",\"device_id\":11}"));
         }
     }

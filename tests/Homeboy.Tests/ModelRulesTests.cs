@@ -116,6 +116,7 @@ namespace Homeboy.Tests
         [Fact]
         public void SceneHelperScalesMemberLevelsToPercent()
         {
+            Assert.Equal("ID: 1, Name: Scene", new SceneItem(2, 1, "Scene", false).ToString());
             var scene = new SceneItem(2, 1, "Scene", false)
             {
                 DeviceListItems = new[] { new SceneItem.SceneDeviceItem(1, 255), new SceneItem.SceneDeviceItem(2, 128) }

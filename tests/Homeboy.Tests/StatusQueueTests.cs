@@ -84,5 +84,34 @@ namespace Homeboy.Tests
             Assert.Equal(2, completed);
             Assert.False(service.IsProcessing);
         }
+
+        class PoolItem : IUpdatableStatusItem
+        {
+            static int running;
+            public static int Overlaps;
+            public PoolItem(string id) { ID = id; }
+            public string ID { get; }
+            public async Task GetStatusAsync()
+            {
+                if (Interlocked.Increment(ref running) > 1) Interlocked.Increment(ref Overlaps);
+                await Task.Yield();
+                Interlocked.Decrement(ref running);
+            }
+        }
+
+        [Fact]
+        public async Task ItemsFinishingOnOtherThreadsRunOneAtATimeWhileListsArrive()
+        {
+            var service = new ItemStatusUpdateService();
+            for (int i = 0; i < 20000; i++)
+            {
+                service.AddList(new[] { new PoolItem("A" + i), new PoolItem("B" + i) }, null);
+                service.AddItem(new PoolItem("C" + i), true);
+            }
+            for (int wait = 0; service.IsProcessing && wait < 100; wait++) await Task.Delay(50);
+
+            Assert.Equal(0, PoolItem.Overlaps);
+            Assert.False(service.IsProcessing);
+        }
     }
 }

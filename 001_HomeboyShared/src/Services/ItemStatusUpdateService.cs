@@ -64,13 +64,13 @@ namespace Homeboy.Shared.Services
                 {
                     queue.Add( item );
                 }
-            }
 
-            // Starts the loop only when it is idle; otherwise the finally block in
-            // GetItemStatusAsync picks up the next item.
-            if( _itemBeingProcessed == null )
-            {
-                ProcessItems();
+                // Starts the loop only when it is idle; otherwise the finally block in
+                // GetItemStatusAsync picks up the next item.
+                if( _itemBeingProcessed == null )
+                {
+                    ProcessItems();
+                }
             }
 		}
 
@@ -92,16 +92,16 @@ namespace Homeboy.Shared.Services
                     // dequeued.
                     PrioritizeQueue(priorityItems);
                 }
-            }
 
-            if( _itemBeingProcessed == null )
-            {
-                ProcessItems();
+                if( _itemBeingProcessed == null )
+                {
+                    ProcessItems();
+                }
             }
         }
 
         /// <summary>
-        /// Processes the items in queue.
+        /// Processes the items in queue. Callers hold the queue's lock.
         /// </summary>
         /// <returns>The item string to proces.</returns>
         private string ProcessItems()
@@ -150,8 +150,11 @@ namespace Homeboy.Shared.Services
             {
                 // Runs whether or not the status call fails, so a failing item never stops the
                 // rest of the queue.
-                _itemBeingProcessed = null;
-                ProcessItems();
+                lock ( queue )
+                {
+                    _itemBeingProcessed = null;
+                    ProcessItems();
+                }
             }
         }
 
@@ -161,7 +164,10 @@ namespace Homeboy.Shared.Services
         /// </summary>
         public void Stop()
         {
-            queue.Clear();
+            lock ( queue )
+            {
+                queue.Clear();
+            }
         }
 
         /// <summary>

@@ -550,7 +550,7 @@ namespace Homeboy.Shared.ViewModels
             {
                 IsBusy = false;
                 // refresh the thermostat state so that it reads the correct state post set
-                this.GetStatusAsync();
+                await this.GetStatusAsync();
             }
         }
 
@@ -635,10 +635,8 @@ namespace Homeboy.Shared.ViewModels
                     this.OriginalCoolSetPoint = this.ThermostatCoolSetPoint;
                 }
 
-                // The count and the delta are raised on every press, even when the range check
-                // below refuses the local change.
+                // The count is raised on every press; the delta only when AUTO takes the change.
                 this.TemperatureChangeAttempts++;
-                this.TemperatureChangeDelta += amount;
 
                 // The screen value moves at once, so the user sees the new target before anything
                 // is sent.
@@ -663,6 +661,7 @@ namespace Homeboy.Shared.ViewModels
                         {
                             this.ThermostatHeatSetPoint += amount;
                             this.ThermostatCoolSetPoint += amount;
+                            this.TemperatureChangeDelta += amount;
                         }
                         break;
                 }

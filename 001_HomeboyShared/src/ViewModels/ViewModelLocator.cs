@@ -41,10 +41,12 @@ namespace Homeboy.Shared.ViewModels
 
         public static void Cleanup()
         {
-            // Unregistering drops those instances, so the next read after Cleanup creates new
-            // ones.
+            // Unregistering drops those instances and registering again keeps the types, so the
+            // next read after Cleanup creates new ones.
             SimpleIoc.Default.Unregister<MainViewModel>();
             SimpleIoc.Default.Unregister<SettingsViewModel>();
+            SimpleIoc.Default.Register<MainViewModel>();
+            SimpleIoc.Default.Register<SettingsViewModel>();
         }
     }
 }

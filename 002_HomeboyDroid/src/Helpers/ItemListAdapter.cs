@@ -145,8 +145,10 @@ namespace Homeboy.Droid.Helpers
                 listViewHolder.Image.SetImageResource(GetImageResource(DataSource[position]));
                 listViewHolder.Text1.Text = itemModel.Name;
                 // Scenes show no status, so the second line is cleared to wipe text left over from
-                // a recycled row.
+                // a recycled row, and a busy spinner left over from a device row is hidden.
                 listViewHolder.Text2.Text = "";
+                listViewHolder.Text2.Visibility = ViewStates.Visible;
+                listViewHolder.Busy.Visibility = ViewStates.Gone;
 
             }
             else if(itemVM is DeviceViewModel)

@@ -21,7 +21,8 @@ namespace Homeboy.Insteon.Services
         }
 
         /// <summary>
-        /// The status code is not checked here, so an error body is parsed as if it held tokens.
+        /// Returns null on any status other than 200 OK, so callers must check for null before
+        /// using the tokens.
         /// </summary>
         public async Task<AuthResponse> AuthWithPasswordAsync(string username, string password)
         {
@@ -34,6 +35,9 @@ namespace Homeboy.Insteon.Services
             // The response content stays readable after the client is disposed, because it is read
             // afterwards.
             httpClient.Dispose();
+
+            if (response.StatusCode != System.Net.HttpStatusCode.OK)
+                return null;
 
             var result = JsonConvert.DeserializeObject<AccessResponse>(await response.Content.ReadAsStringAsync());
 

@@ -3,6 +3,7 @@ using Homeboy.Insteon.Models.Devices;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -374,10 +375,9 @@ namespace Homeboy.Insteon.Services
 
         public async Task<float> SetDeviceThermostatCoolSetPointAsync(int deviceId, float coolSetPoint)
         {
-            // The quoted value uses the current culture, so 21.5 can become "21,5" under some
-            // locales.
+            // The quoted value uses the invariant culture, so 21.5 stays "21.5" under every locale.
             var commandJson = "{ \"command\": \"set_cool_to\"," +
-                        "\"temp\": " + "\"" + coolSetPoint + "\"" +
+                        "\"temp\": " + "\"" + coolSetPoint.ToString(CultureInfo.InvariantCulture) + "\"" +
                     ",\"device_id\": " + deviceId + " }";
 
             var commandService = new CommandService(_httpClientBuilder, _clientId, _apiUrl);
@@ -394,7 +394,7 @@ namespace Homeboy.Insteon.Services
         public async Task<float> SetDeviceThermostatHeatSetPointAsync(int deviceId, float heatSetPoint)
         {
             var commandJson = "{ \"command\": \"set_heat_to\"," +
-                        "\"temp\": " + "\"" + heatSetPoint + "\"" +
+                        "\"temp\": " + "\"" + heatSetPoint.ToString(CultureInfo.InvariantCulture) + "\"" +
                     ",\"device_id\": " + deviceId + " }";
 
             var commandService = new CommandService(_httpClientBuilder, _clientId, _apiUrl);

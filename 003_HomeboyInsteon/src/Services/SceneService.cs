@@ -81,8 +81,7 @@ namespace Homeboy.Insteon.Services
 
 			};
 
-			// The helper always returns true, so this exception branch never runs; errors only
-			// surface as exceptions thrown from the send.
+			// The helper returns false when the service answers with an error status.
 			var success = await TurnSceneeOnOrOffAsync(message);
 
 			if (!success)
@@ -113,8 +112,8 @@ namespace Homeboy.Insteon.Services
 		}
 
 		/// <summary>
-		/// Posts the payload as JSON to the commands endpoint. The response is neither read nor
-		/// checked for a status code.
+		/// Posts the payload as JSON to the commands endpoint and reports whether the service
+		/// answered with a success status code; the body is not read.
 		/// </summary>
 		private async Task<bool> TurnSceneeOnOrOffAsync(dynamic messagePayload)
 		{
@@ -131,7 +130,7 @@ namespace Homeboy.Insteon.Services
 			// is skipped.
 			client.Dispose();
 
-			return true;
+			return response.IsSuccessStatusCode;
 		}
 	}
 }

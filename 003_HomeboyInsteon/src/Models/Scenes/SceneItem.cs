@@ -59,9 +59,8 @@ namespace Homeboy.Insteon.Models.Scenes
 		{
 			var toString = "ID: " + SceneID + ", Name: " + SceneName;
 
-			// Throws if DeviceListItems is null, for example on an item built through the
-			// constructor.
-			foreach (var scene in DeviceListItems)
+			// DeviceListItems is null on an item built through the constructor.
+			foreach (var scene in DeviceListItems ?? new SceneDeviceItem[0])
 			{
 				toString += ", " + scene;
 			}
